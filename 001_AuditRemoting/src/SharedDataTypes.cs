@@ -122,12 +122,10 @@ namespace AuditRemoting
         /// Compare value of relative date with current time.
         public int CompareToNow()
         {
-            // This only looks at the sign of the offset, not the clock: zero counts as now, an
-            // offset of at least one minute counts as after now, anything smaller counts as before
-            // now.
+            // A zero offset is now itself; any other offset compares its Value with the clock.
             if (Offset == TimeSpan.Zero)
                 return 0;
-            return Offset.TotalMinutes.CompareTo(1);
+            return Value.CompareTo(DateTime.UtcNow);
         }
     }
 

@@ -28,6 +28,14 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void RelativeRangeFromEarlierTodayUntilTomorrowIncludesNow()
+        {
+            TimeSpan halfOfToday = TimeSpan.FromTicks((DateTime.Now - DateTime.Today).Ticks / 2);
+            DateRange range = new DateRange(new RelativeDate(halfOfToday), new RelativeDate(TimeSpan.FromDays(1)));
+            Assert.True(range.IncludesNow());
+        }
+
+        [Fact]
         public void AbsoluteDateHoldsWholeSecondUtc()
         {
             DateTime local = new DateTime(2005, 10, 26, 19, 15, 43, 900, DateTimeKind.Local);
