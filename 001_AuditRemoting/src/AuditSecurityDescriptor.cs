@@ -201,13 +201,14 @@ namespace AuditRemoting {
 
             //convert bytes to sAcl;
 
-            m_sAcl = ((int)m_flags & 0x10) > 0 ? new AuditAcl(bytes, cbSAclOffset) : null;
+            m_sAcl = ((int)m_flags & 0x10) > 0 && cbSAclOffset < cbDAclOffset ? new AuditAcl(bytes, cbSAclOffset) : null;
 
 
 
             // The ACLs are read only when their present flags are set, 0x10 for the SACL and 0x04
-            // for the DACL; otherwise they stay null.
-            m_dAcl = ((int)m_flags & 0x04) > 0 ? new AuditAcl(bytes, cbDAclOffset) : null;
+            // for the DACL, and their sections hold bytes; otherwise they stay null, as a present
+            // but null ACL is written with no bytes.
+            m_dAcl = ((int)m_flags & 0x04) > 0 && cbDAclOffset < bytes.Length ? new AuditAcl(bytes, cbDAclOffset) : null;
 
         }
 
@@ -424,9 +425,9 @@ namespace AuditRemoting {
 
         internal AuditAce(CommonAce ace, SidToNameTranslator translator) {
 
-            // The name comes from the translator, and the encoding step below needs it to be
-            // non-null.
-            m_name = translator(ace.SecurityIdentifier);
+            // The name comes from the translator; a SID that it cannot translate keeps its string
+            // form.
+            m_name = translator(ace.SecurityIdentifier) ?? ace.SecurityIdentifier.Value;
 
             m_type = ace.AceType;
 

@@ -642,11 +642,11 @@ namespace AuditRemoting
             sb.Append("SELECT ");
 
             RemotableDataField primaryCol = null, secondaryCol = null;
+            bool first = true;
             foreach (RemotableDataField column in selectedCols)
             {
-                // Compares by reference, so the same field object appearing twice would lose its
-                // separator.
-                if (column != selectedCols[0]) sb.Append(", ");
+                if (!first) sb.Append(", ");
+                first = false;
                 sb.Append(column.GetSelectArgument());
 
                 if (column.FieldID == primarySortCol) primaryCol = column;
@@ -690,12 +690,12 @@ namespace AuditRemoting
                 sb.Append(" WHERE ");
                 sb.Append(m_EventTypeCol + " IN (");
 
+                bool firstEvent = true;
                 foreach (int evt in listEvents)
                 {
-                    // The separator test compares values, so a type repeated after the first one
-                    // loses its comma.
-                    if (evt != listEvents[0])
+                    if (!firstEvent)
                         sb.Append(", ");
+                    firstEvent = false;
                     sb.Append(evt.ToString());
                 }
                 sb.Append(")");
@@ -752,10 +752,12 @@ namespace AuditRemoting
                 sb.Append(" WHERE ");
                 sb.Append(m_EventTypeCol + " IN (");
 
+                bool firstEvent = true;
                 foreach (int evt in listEvents)
                 {
-                    if (evt != listEvents[0])
+                    if (!firstEvent)
                         sb.Append(", ");
+                    firstEvent = false;
                     sb.Append(evt.ToString());
                 }
                 sb.Append(")");
@@ -777,9 +779,11 @@ namespace AuditRemoting
 
             sb.Append("SELECT ");
 
+            bool first = true;
             foreach (RemotableDataField column in listCols)
             {
-                if (column != listCols[0]) sb.Append(", ");
+                if (!first) sb.Append(", ");
+                first = false;
                 sb.Append(column.GetSelectArgument());
             }
 
@@ -796,10 +800,12 @@ namespace AuditRemoting
                 sb.Append(" WHERE ");
                 sb.Append(m_EventTypeCol + " IN (");
 
+                bool firstEvent = true;
                 foreach (int evt in listEvents)
                 {
-                    if (evt != listEvents[0])
+                    if (!firstEvent)
                         sb.Append(", ");
+                    firstEvent = false;
                     sb.Append(evt.ToString());
                 }
                 sb.Append(")");

@@ -16,7 +16,11 @@ namespace Security.Tests
 
         private static byte[] Binary(string sddl)
         {
-            RawSecurityDescriptor sd = new RawSecurityDescriptor(sddl);
+            return Binary(new RawSecurityDescriptor(sddl));
+        }
+
+        private static byte[] Binary(RawSecurityDescriptor sd)
+        {
             byte[] bytes = new byte[sd.BinaryLength];
             sd.GetBinaryForm(bytes, 0);
             return bytes;
@@ -75,6 +79,32 @@ namespace Security.Tests
             AuditSecurityDescriptor asd = new AuditSecurityDescriptor(encoded, 0);
             Assert.Null(asd.SystemAcl);
             Assert.Equal(@"CORP\alice", asd.Name);
+            Assert.Single(asd.DiscretionaryAcl.Aces);
+        }
+
+        [Fact]
+        public void AceWhoseSidHasNoNameKeepsTheSid()
+        {
+            string unknown = "S-1-5-21-9-9-9-500";
+            byte[] encoded = Encoder().Encode(Binary("O:" + Alice + "G:BAD:(A;;0x1f01ff;;;" + unknown + ")"), 1);
+
+            AuditSecurityDescriptor asd = new AuditSecurityDescriptor(encoded, 0);
+            AssertAce(asd.DiscretionaryAcl.Aces[0], AceType.AccessAllowed, AceFlags.None, 0x1f01ff, unknown);
+        }
+
+        [Fact]
+        public void PresentNullAclsReadBackAsNull()
+        {
+            RawSecurityDescriptor sd = new RawSecurityDescriptor("O:" + Alice + "G:BAD:(A;;0x1f01ff;;;" + Everyone + ")");
+            ControlFlags flags = ControlFlags.DiscretionaryAclPresent | ControlFlags.SystemAclPresent | ControlFlags.SelfRelative;
+
+            AuditSecurityDescriptor asd = new AuditSecurityDescriptor(Encoder().Encode(Binary(new RawSecurityDescriptor(flags, sd.Owner, sd.Group, null, null)), 1), 0);
+            Assert.Equal(flags, asd.ControlFlags);
+            Assert.Null(asd.DiscretionaryAcl);
+            Assert.Null(asd.SystemAcl);
+
+            asd = new AuditSecurityDescriptor(Encoder().Encode(Binary(new RawSecurityDescriptor(flags, sd.Owner, sd.Group, null, sd.DiscretionaryAcl)), 1), 0);
+            Assert.Null(asd.SystemAcl);
             Assert.Single(asd.DiscretionaryAcl.Aces);
         }
     }
