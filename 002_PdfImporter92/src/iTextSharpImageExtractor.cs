@@ -88,10 +88,8 @@ namespace PdfImporter92
                     if (iref == null) continue;
 
                     PdfDictionary imgDic = PdfReader.GetPdfObject(iref) as PdfDictionary;
-                    // This records the last dictionary visited, not necessarily an image. When the
-                    // count is exactly 1 that dictionary is returned, so the sole image should be
-                    // the last entry scanned.
-                    tempImgDic = imgDic;
+                    // Only an image dictionary is recorded, here or from a nested form; when the
+                    // count is exactly 1 it is returned.
                     if (imgDic != null)
                     {
                         PdfDictionary subResources = imgDic.GetAsDict(PdfName.RESOURCES);
@@ -106,7 +104,11 @@ namespace PdfImporter92
                                 continue;
                             }
 
-                            FindImageInSubPDFDictionary(subXobj, ref nTempImgCount, ref imgName);
+                            PdfDictionary subImgDic = FindImageInSubPDFDictionary(subXobj, ref nTempImgCount, ref imgName);
+                            if (subImgDic != null)
+                            {
+                                tempImgDic = subImgDic;
+                            }
                         }
 
                         PdfName subtype = imgDic.GetAsName(PdfName.SUBTYPE);
@@ -114,6 +116,7 @@ namespace PdfImporter92
                         {
                             nTempImgCount++;
                             imgName = name;
+                            tempImgDic = imgDic;
                         }
                     }
 
@@ -294,8 +297,9 @@ namespace PdfImporter92
                 {
                     byte[] lTable = null;
                     // The base space must be one that maps to JPEG, which means 3-component
-                    // RGB-like. The lookup table is then read as RGB triplets.
-                    if(FindColorspace(ca.GetDirectObject(1), bpp, false, ref colors, ref lTable) == iTextSharpImageType.JPEG)
+                    // RGB-like. The lookup table is then read as RGB triplets of 8-bit components,
+                    // whatever the index depth.
+                    if(FindColorspace(ca.GetDirectObject(1), 8, false, ref colors, ref lTable) == iTextSharpImageType.JPEG)
                     {
                         PdfObject directObj = ca.GetDirectObject(3);
                         if (directObj is PdfString)
@@ -377,9 +381,10 @@ namespace PdfImporter92
                             break;
                         }
 
-                        // Only the part after a single ET is checked for other operators. When a
-                        // split piece contains no ET, or more than one, that check is skipped.
-                        if (subStrings.Length != 2 || !StringContainsOtherKeys(subStrings[1]))
+                        // The part after a single ET, or a piece with no ET such as the one before
+                        // the first BT, is checked for other operators. When a split piece contains
+                        // more than one ET, that check is skipped.
+                        if (subStrings.Length > 2 || !StringContainsOtherKeys(subStrings[subStrings.Length - 1]))
                         {
                             continue;
                         }
@@ -460,9 +465,9 @@ namespace PdfImporter92
             }
 
             /// <summary>
-            /// Clamps a component to 1, 0 or -1. Any value of 1 or more becomes 1, any negative
-            /// value becomes -1, and values in [0,1) become 0. For example, 0.5 maps to 0, while
-            /// -0.01 maps to -1.
+            /// Clamps a component to 1, 0 or -1. Any value of 1 or more becomes 1, any value of -1
+            /// or less becomes -1, and values in (-1,1) become 0. For example, 0.5 and -0.01 map
+            /// to 0.
             /// </summary>
             private int Normalize(float num)
             {
@@ -471,7 +476,7 @@ namespace PdfImporter92
                     return 1;
                 }
                 
-                if (num < 0)
+                if (num <= -1)
                 {
                     return -1;
                 }
@@ -512,7 +517,7 @@ namespace PdfImporter92
 
                 // For an unrotated image, scale is the magnitude of a and d. For a 90 or 270
                 // degree turn the off-diagonal terms hold the scale. For example, a matrix of [0
-                // 600 -800 0 0 0] gives ROTATE270, xScale 800 and yScale 600.
+                // 600 -800 0 0 0] gives ROTATE270, xScale 600 and yScale 800.
                 xScale = Math.Abs(a);
                 if (rotateType == iTextSharpPageRotateType.ROTATE90)
                 {
@@ -520,7 +525,7 @@ namespace PdfImporter92
                 }
                 else if (rotateType == iTextSharpPageRotateType.ROTATE270)
                 {
-                    xScale = Math.Abs(c);
+                    xScale = Math.Abs(b);
                 }
 
                 yScale = Math.Abs(d);
@@ -530,7 +535,7 @@ namespace PdfImporter92
                 }
                 else if(rotateType == iTextSharpPageRotateType.ROTATE270)
                 {
-                    yScale = Math.Abs(b);
+                    yScale = Math.Abs(c);
                 }
             }
 
@@ -541,12 +546,12 @@ namespace PdfImporter92
             public void Append(float _a, float _b, float _c, float _d, float _e, float _f)
             {
                 float na, nb, nc, nd, ne, nf;
-                na = this.a * _a + this.b * _c;
-                nb = this.a * _b + this.b * _d;
-                nc = this.c * _a + this.d * _c;
-                nd = this.c * _b + this.d * _d;
-                ne = this.e * _a + this.f * _c + _e;
-                nf = this.e * _b + this.f * _d + _f;
+                na = _a * this.a + _b * this.c;
+                nb = _a * this.b + _b * this.d;
+                nc = _c * this.a + _d * this.c;
+                nd = _c * this.b + _d * this.d;
+                ne = _e * this.a + _f * this.c + this.e;
+                nf = _e * this.b + _f * this.d + this.f;
                 a = na;
                 b = nb;
                 c = nc;
@@ -735,7 +740,7 @@ namespace PdfImporter92
 
         /// <summary>
         /// Builds a bitmap from raw decoded samples using a grey palette for indexed depths. Bit
-        /// depths other than 1, 2, 4, 8, 16 and 24 throw.
+        /// depths other than 1, 2, 4, 8, 16, 24 and 48 throw.
         /// </summary>
         private static BitmapSource CreateBitmapSource(int width, int height, int bpp, float xScale, float yScale, byte[] imgData)
         {
@@ -767,8 +772,23 @@ namespace PdfImporter92
                 case 24:
                     infoFormat = PixelFormats.Rgb24;
                     break;
+                case 48:
+                    infoFormat = PixelFormats.Rgb48;
+                    break;
                 default:
                     throw new UnsupportedPdfException("");
+            }
+
+            // PDF stores 16-bit samples high byte first, and the 16-bit pixel formats low byte
+            // first.
+            if (bpp == 16 || bpp == 48)
+            {
+                for (int i = 0; i + 1 < imgData.Length; i += 2)
+                {
+                    byte high = imgData[i];
+                    imgData[i] = imgData[i + 1];
+                    imgData[i + 1] = high;
+                }
             }
 
             double defaultDPI = 72;
@@ -919,17 +939,12 @@ namespace PdfImporter92
 
                 if (blImgResult && blMaskResult)
                 {
-                    System.Drawing.Bitmap cgImgSource = null;
-                    using (FileStream fileStream = new FileStream(originalImgPath, FileMode.Open))
-                    {
-                        cgImgSource = new System.Drawing.Bitmap(fileStream);
-                    }
+                    // A bitmap needs its stream open for as long as it is used, so each file is read
+                    // into a memory stream that stays with the bitmap and leaves the file free to
+                    // be deleted.
+                    System.Drawing.Bitmap cgImgSource = new System.Drawing.Bitmap(new MemoryStream(File.ReadAllBytes(originalImgPath)));
 
-                    System.Drawing.Bitmap cgMaskSource = null;
-                    using (FileStream fileStream = new FileStream(originalMaskPath, FileMode.Open))
-                    {
-                        cgMaskSource = new System.Drawing.Bitmap(fileStream);
-                    }
+                    System.Drawing.Bitmap cgMaskSource = new System.Drawing.Bitmap(new MemoryStream(File.ReadAllBytes(originalMaskPath)));
 
                     System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, cgImgSource.Width, cgImgSource.Height);
                     System.Drawing.Imaging.BitmapData data = cgImgSource.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, cgImgSource.PixelFormat);
@@ -945,6 +960,8 @@ namespace PdfImporter92
                     IntPtr maskDataPtr = maskData.Scan0;
                     byte[] maskBuffer = new byte[total];
                     System.Runtime.InteropServices.Marshal.Copy(maskDataPtr, maskBuffer, 0, total);
+                    cgMaskSource.UnlockBits(maskData);
+                    cgMaskSource.Dispose();
 
                     for (int i = 0; i < buffer.Length; i++)
                     {
@@ -960,6 +977,7 @@ namespace PdfImporter92
                     // bitmap's own format.
                     tempPagePath = Path.GetTempFileName();
                     cgImgSource.Save(tempPagePath);
+                    cgImgSource.Dispose();
                     return true;
                 }
             }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Text;
 using iTextSharp.text.pdf;
 using PdfImporter92;
@@ -77,6 +78,48 @@ namespace Security.Tests
         {
             string runLength = "/Filter /RunLengthDecode /Width 20 /Height 10 /BitsPerComponent 8";
             Assert.False(ImagesEqual(runLength, runLength));
+        }
+
+        /// <summary>
+        /// Calls one of the extractor's own steps, which run here without WPF.
+        /// </summary>
+        private static object Step(string name, params object[] args)
+        {
+            MethodInfo method = typeof(iTextSharpImageExtractor).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
+            return method.Invoke(null, args);
+        }
+
+        private const string Form = "<< /Type /XObject /Subtype /Form /BBox [0 0 1 1] /Resources << >> /Length 0 >>\nstream\n\nendstream";
+
+        [Fact]
+        public void ThePagesOnlyImageIsFoundBesideOrInsideAForm()
+        {
+            PdfReader beside = Pdf("/Resources << /XObject << /Im1 4 0 R /Fm1 5 0 R >> >>", Image(Flate), Form);
+            PdfReader inside = Pdf("/Resources << /XObject << /Fm1 4 0 R >> >>",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 1 1] /Resources << /XObject << /Im1 5 0 R >> >> /Length 0 >>\nstream\n\nendstream", Image(Flate));
+            foreach (PdfReader reader in new PdfReader[] { beside, inside })
+            {
+                object[] args = new object[] { reader.GetPageN(1), null };
+                PdfDictionary found = (PdfDictionary)Step("FindImageInPDFDictionary", args);
+                Assert.Equal(PdfName.IMAGE, found.GetAsName(PdfName.SUBTYPE));
+                Assert.Equal(new PdfName("Im1"), args[1]);
+            }
+        }
+
+        [Fact]
+        public void PlacementScalesFollowTheImagesAxes()
+        {
+            string[] contents = new string[]
+            {
+                "q 0 -1 1 0 0 0 cm 600 0 0 800 0 0 cm /Im1 Do Q",
+                "q 0 600 -800 0 0 0 cm /Im1 Do Q"
+            };
+            foreach (string content in contents)
+            {
+                object ctm = Step("ParseCTM", Encoding.ASCII.GetBytes(content), new PdfName("Im1"));
+                Assert.Equal(600f, ctm.GetType().GetProperty("XScale").GetValue(ctm, null));
+                Assert.Equal(800f, ctm.GetType().GetProperty("YScale").GetValue(ctm, null));
+            }
         }
 
         [Fact]
