@@ -201,14 +201,13 @@ namespace AuditRemoting {
 
             //convert bytes to sAcl;
 
-            m_sAcl = ((int)m_flags & 0x10) > 0 && cbSAclOffset < cbDAclOffset ? new AuditAcl(bytes, cbSAclOffset) : null;
+            m_sAcl = (m_flags & ControlFlags.SystemAclPresent) != 0 && cbSAclOffset < cbDAclOffset ? new AuditAcl(bytes, cbSAclOffset) : null;
 
 
 
-            // The ACLs are read only when their present flags are set, 0x10 for the SACL and 0x04
-            // for the DACL, and their sections hold bytes; otherwise they stay null, as a present
-            // but null ACL is written with no bytes.
-            m_dAcl = ((int)m_flags & 0x04) > 0 && cbDAclOffset < bytes.Length ? new AuditAcl(bytes, cbDAclOffset) : null;
+            // The ACLs are read only when their present flags are set and their sections hold
+            // bytes; otherwise they stay null, as a present but null ACL is written with no bytes.
+            m_dAcl = (m_flags & ControlFlags.DiscretionaryAclPresent) != 0 && cbDAclOffset < bytes.Length ? new AuditAcl(bytes, cbDAclOffset) : null;
 
         }
 

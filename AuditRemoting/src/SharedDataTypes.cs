@@ -39,7 +39,7 @@ namespace AuditRemoting
             IsAbsoluteType = start is AbsoluteDate;
         }
 
-        public DateRange(DateTime start, DateTime end) : this((DateEndPoint)new AbsoluteDate(start), (DateEndPoint)new AbsoluteDate(end))
+        public DateRange(DateTime start, DateTime end) : this(new AbsoluteDate(start), new AbsoluteDate(end))
         {
             // Redundant with the chained constructor, which already sets this from the
             // AbsoluteDate start.
@@ -114,8 +114,7 @@ namespace AuditRemoting
 
                 // Any other offset is measured from local midnight today, in UTC; an offset of -1
                 // day gives the start of yesterday.
-                DateTime dt_origin = DateTime.Today;
-                return dt_origin.ToUniversalTime().Add(this.Offset);
+                return DateTime.Today.ToUniversalTime().Add(this.Offset);
             }
         }
 
@@ -680,9 +679,8 @@ namespace AuditRemoting
             // have no row there.
             foreach (string table in tables)
             {
-                string commonID = m_CommonID;
                 sb.Append(" LEFT JOIN " + table + " ON " + m_CommonTable + "."
-                    + commonID + " = " + table + "." + commonID);
+                    + m_CommonID + " = " + table + "." + m_CommonID);
             }
 
             if (listEvents.Count != 0)
@@ -742,9 +740,8 @@ namespace AuditRemoting
             sb.Append(" FROM " + m_CommonTable);
             foreach (string table in tables)
             {
-                string commonID = m_CommonID;
                 sb.AppendFormat(" LEFT JOIN {0} ON {1}.{2} = {0}.{2}",
-                       table, m_CommonTable, commonID);
+                       table, m_CommonTable, m_CommonID);
             }
 
             if (listEvents.Count != 0)
@@ -790,9 +787,8 @@ namespace AuditRemoting
             sb.Append(" FROM " + m_CommonTable);
             foreach (string table in tables)
             {
-                string commonID = m_CommonID;
                 sb.AppendFormat(" LEFT JOIN {0} ON {1}.{2} = {0}.{2}", 
-                       table, m_CommonTable, commonID);
+                       table, m_CommonTable, m_CommonID);
             }
 
             if (listEvents.Count != 0)
@@ -868,7 +864,7 @@ namespace AuditRemoting
         /// <param name="options">The starting RemotableWholeEventSelection from the AdminConsole.</param>
         /// <param name="criteria">The starting RemotableWholeCriteria from the AdminConsole.</param>
         /// <param name="selectedCols">The columns currently selected in the AdminConsole.</param>
-        /// /// <param name="selAuditRepository">The audit repository</param>
+        /// <param name="selAuditRepository">The audit repository</param>
         public RemotableOverallReportParams(
             List<RemotableDataField> listAvailCols,
             List<string> defined_conds,
