@@ -15,7 +15,7 @@ using System.Windows.Media.Imaging;
 namespace PdfImporter92
 {
     /// <summary>
-    /// A class to extract images from PDF pag compaitables with iTextSharp3.x.
+    /// A class to extract images from PDF pages, compatible with iTextSharp 3.x.
     /// </summary>
     internal sealed class iTextSharpImageExtractor : IDisposable
     {
@@ -176,7 +176,7 @@ namespace PdfImporter92
                 transformedBitmap.Source = bmpSource;
                 switch (flipType)
                 {
-                    case iTextSharpPageFlipType.Virtical:
+                    case iTextSharpPageFlipType.Vertical:
                         transformedBitmap.Transform = new ScaleTransform(1, -1);
                         break;
                     case iTextSharpPageFlipType.Horizontal:
@@ -234,13 +234,13 @@ namespace PdfImporter92
             else if (colorspace is PdfArray)
             {
                 PdfArray ca = (PdfArray)colorspace;
-                PdfObject directorObj = ca.GetDirectObject(0);
-                if (PdfName.CALGRAY.Equals(directorObj))
+                PdfObject family = ca.GetDirectObject(0);
+                if (PdfName.CALGRAY.Equals(family))
                 {
                     colors = 1;
                     imgType = iTextSharpImageType.PNG;
                 }
-                else if (PdfName.CALRGB.Equals(directorObj))
+                else if (PdfName.CALRGB.Equals(family))
                 {
                     if (bpp == 8 || bpp == 16)
                     {
@@ -248,7 +248,7 @@ namespace PdfImporter92
                         imgType = iTextSharpImageType.JPEG;
                     }
                 }
-                else if (PdfName.ICCBASED.Equals(directorObj))
+                else if (PdfName.ICCBASED.Equals(family))
                 {
                     // The second array element must be an ICC stream with an N entry. N values
                     // other than 1 or 3, such as 4, give UNKNOWN.
@@ -265,7 +265,7 @@ namespace PdfImporter92
                         imgType = iTextSharpImageType.JPEG;
                     }
                 }
-                else if (PdfName.SEPARATION.Equals(directorObj))
+                else if (PdfName.SEPARATION.Equals(family))
                 {
                     if (bpp == 8)
                     {
@@ -293,7 +293,7 @@ namespace PdfImporter92
                         imgType = iTextSharpImageType.TIFF;
                     }
                 }
-                else if (allowIndexed && PdfName.INDEXED.Equals(directorObj))
+                else if (allowIndexed && PdfName.INDEXED.Equals(family))
                 {
                     byte[] lTable = null;
                     // The base space must be one that maps to JPEG, which means 3-component
@@ -345,8 +345,8 @@ namespace PdfImporter92
 
             if (resources != null)
             {
-                PdfDictionary font = resources.GetAsDict(PdfName.EXTGSTATE);
-                return font != null;
+                PdfDictionary extGState = resources.GetAsDict(PdfName.EXTGSTATE);
+                return extGState != null;
             }
 
             return false;
@@ -508,7 +508,7 @@ namespace PdfImporter92
                 flipType = iTextSharpPageFlipType.NONE;
                 if (na == 1 && nb == 0 && nc == 0 && nd == -1)
                 {
-                    flipType = iTextSharpPageFlipType.Virtical;
+                    flipType = iTextSharpPageFlipType.Vertical;
                 }
                 else if (na == -1 && nb == 0 && nc == 0 && nd == 1)
                 {
@@ -565,7 +565,7 @@ namespace PdfImporter92
         private enum iTextSharpPageFlipType
         {
             NONE,
-            Virtical,
+            Vertical,
             Horizontal
         }
 
@@ -721,14 +721,13 @@ namespace PdfImporter92
 
                 int nWidth = bmpImage.PixelWidth;
                 int nHeight = bmpImage.PixelHeight;
-                // This holds bits, not bytes, per pixel. The stride rounds width × bits up to
-                // whole bytes, with no extra row alignment.
-                int bytesPerPixel = bmpImage.Format.BitsPerPixel;
+                // The stride rounds width × bits up to whole bytes, with no extra row alignment.
+                int bitsPerPixel = bmpImage.Format.BitsPerPixel;
                 double defaultDPI = 72;
                 double dpiX = (xScale == 0 ? defaultDPI : (defaultDPI * nWidth / xScale));
                 double dpiY = (yScale == 0 ? defaultDPI : (defaultDPI * nHeight / yScale));
 
-                int stride = (nWidth * bytesPerPixel + 7) / 8;
+                int stride = (nWidth * bitsPerPixel + 7) / 8;
                 byte[] imageDatas = new byte[stride * nHeight];
                 bmpImage.CopyPixels(imageDatas, stride, 0);
 
@@ -834,15 +833,15 @@ namespace PdfImporter92
             }
 
             List<System.Windows.Media.Color> palettes = new List<System.Windows.Media.Color>();
-            System.Windows.Media.Color pale = new System.Windows.Media.Color();
+            System.Windows.Media.Color color = new System.Windows.Media.Color();
             // colorData is read three bytes at a time, so its length must be a multiple of 3.
             // Alpha remains 0 in each palette colour.
             for (int i = 0; i < colorData.Length; )
             { 
-                pale.R = colorData[i++];
-                pale.G = colorData[i++];
-                pale.B = colorData[i++];
-                palettes.Add(pale);
+                color.R = colorData[i++];
+                color.G = colorData[i++];
+                color.B = colorData[i++];
+                palettes.Add(color);
             }
 
             // The palette is padded with transparent black up to the full size for the depth. For
@@ -915,9 +914,9 @@ namespace PdfImporter92
                 return false;
             }
 
-            bool bIsSuporttedType = PdfName.FLATEDECODE.Equals(filterOne) || PdfName.LZWDECODE.Equals(filterOne)
+            bool bIsSupportedType = PdfName.FLATEDECODE.Equals(filterOne) || PdfName.LZWDECODE.Equals(filterOne)
                 || PdfName.CCITTFAXDECODE.Equals(filterOne) || PdfName.DCTDECODE.Equals(filterOne);
-            return bIsSuporttedType && (filterOne.Equals(filterTwo) && widthOne.IntValue == widthTwo.IntValue
+            return bIsSupportedType && (filterOne.Equals(filterTwo) && widthOne.IntValue == widthTwo.IntValue
                 && heightOne.IntValue == heightTwo.IntValue && bitsPerComponentOne.IntValue == bitsPerComponentTwo.IntValue);
         }
 
@@ -1062,7 +1061,7 @@ namespace PdfImporter92
                 height = heightPageNum.IntValue;
                 int width = widthPageNum.IntValue;
                 int bpp = bitsPerComponentPageNum.IntValue;
-                bool drags = false;
+                bool blackIs1 = false;
 
                 PdfDictionary decodeParmsDict = imgDic.GetAsDict(PdfName.DECODEPARMS);
                 if (decodeParmsDict != null)
@@ -1070,7 +1069,7 @@ namespace PdfImporter92
                     PdfBoolean blackis1Bool = decodeParmsDict.GetAsBoolean(PdfName.BLACKIS1);
                     if (blackis1Bool != null)
                     {
-                        drags = blackis1Bool.BooleanValue;
+                        blackIs1 = blackis1Bool.BooleanValue;
                     }
                 }
 
@@ -1103,7 +1102,7 @@ namespace PdfImporter92
                                 streamBytes[i] = (byte)(streamBytes[i] ^ (~0));
                             }
                         }
-                        else if (PdfName.CCITTFAXDECODE.Equals(filter) && !drags)
+                        else if (PdfName.CCITTFAXDECODE.Equals(filter) && !blackIs1)
                         {
                             for (int i = 0, nCount = streamBytes.Length; i < nCount; i++)
                             {
@@ -1217,15 +1216,15 @@ namespace PdfImporter92
                     // CCITT data was inverted before encoding when BlackIs1 is false, so a saved
                     // PhotometricInterpretation tag (262) of 0 is rewritten to 1 in place. Without
                     // this step the page would show with inverted colours.
-                    if (!drags && PdfName.CCITTFAXDECODE.Equals(filter))
+                    if (!blackIs1 && PdfName.CCITTFAXDECODE.Equals(filter))
                     {
                         // 已压缩/已[反色]
                         using (FileStream fileStream = new FileStream(tempPagePath, FileMode.Open))
                         {
                             TiffBitmapDecoder tifDecoder = new TiffBitmapDecoder(fileStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                             InPlaceBitmapMetadataWriter imbmWriter = tifDecoder.Frames[0].CreateInPlaceBitmapMetadataWriter();
-                            object photeMetricQuery = imbmWriter.GetQuery("/ifd/{ushort=262}");
-                            if (photeMetricQuery != null && (ushort)photeMetricQuery == 0)
+                            object photometricQuery = imbmWriter.GetQuery("/ifd/{ushort=262}");
+                            if (photometricQuery != null && (ushort)photometricQuery == 0)
                             {
                                 imbmWriter.SetQuery("/ifd/{ushort=262}", (ushort)1);
                                 imbmWriter.TrySave();
